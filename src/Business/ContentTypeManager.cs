@@ -793,10 +793,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                             // are added, so with a prefix duplicates can be added.
                             if (!returnList.Contains(field.InternalName))
                             {
-                                // AddPrefix changes the shared constant array itself, so each call
-                                // adds the prefix to it again.
-                                AddPrefix(GlobalConstants.LinkTitleManagedFields, prefix);
-                                returnList.InsertRange(0, GlobalConstants.LinkTitleManagedFields);
+                                returnList.InsertRange(0, AddPrefix(GlobalConstants.TitleFieldNames, prefix));
                                 continue;
                             }
                         }
@@ -804,8 +801,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                         {
                             if (!returnList.Contains(field.InternalName))
                             {
-                                AddPrefix(GlobalConstants.LinkFileNameManagedFields, prefix);
-                                returnList.InsertRange(0, GlobalConstants.LinkFileNameManagedFields);
+                                returnList.InsertRange(0, AddPrefix(GlobalConstants.FileFieldNames, prefix));
                                 continue;
                             }
                         }
@@ -813,8 +809,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                         {
                             if (!returnList.Contains(field.InternalName))
                             {
-                                AddPrefix(GlobalConstants.CreateInfoManagedFields, prefix);
-                                returnList.InsertRange(0, GlobalConstants.CreateInfoManagedFields);
+                                returnList.InsertRange(0, AddPrefix(GlobalConstants.MetadataFieldNames, prefix));
                                 continue;
                             }
                         }
@@ -863,9 +858,8 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// <returns></returns>
         private bool AuthedByMode(SPUser spUser, SCPPermissionMode permissionMode, Field field)
         {
-            // Default mode accepts display or edit rights; Edit mode accepts only edit rights; any
-            // other mode denies.
-            if (permissionMode == SCPPermissionMode.Default)
+            // Display mode accepts display or edit rights; Edit mode accepts only edit rights.
+            if (permissionMode == SCPPermissionMode.Display)
             {
                 if (this.GetDisplay(spUser, field) ||
                     this.GetEdit(spUser, field))
@@ -1047,17 +1041,20 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// </summary>
         /// <param name="array"></param>
         /// <param name="prefix"></param>
-        static void AddPrefix(string[] array, string prefix)
+        /// <returns>A prefixed copy; the shared array stays as it is</returns>
+        static string[] AddPrefix(string[] array, string prefix)
         {
             if (array == null || prefix == null || prefix == string.Empty)
             {
-                return;
+                return array;
             }
             int length = array.Length;
+            string[] prefixed = new string[length];
             for (int i = 0; i < length; i++)
             {
-                array[i] = prefix + array[i];
+                prefixed[i] = prefix + array[i];
             }
+            return prefixed;
         }
         #endregion
     }
