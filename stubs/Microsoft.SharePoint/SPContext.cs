@@ -58,14 +58,12 @@ namespace Microsoft.SharePoint
         public SPControlMode FormMode { get; set; }
     }
 
+    /// <summary>
+    /// SharePoint's own strings that the product reads.
+    /// </summary>
     public static class SPResource
     {
-        static readonly Dictionary<string, string> strings = new Dictionary<string, string>();
-
-        static SPResource()
-        {
-            strings.Add("PickerSpace", "&#160;");
-        }
+        static readonly Dictionary<string, string> strings = new Dictionary<string, string> { { "PickerSpace", "&#160;" } };
 
         public static string GetString(string name, params object[] values)
         {

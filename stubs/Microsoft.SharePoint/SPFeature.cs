@@ -109,7 +109,7 @@ namespace Microsoft.SharePoint
 
 namespace Microsoft.SharePoint.Administration
 {
-    public enum SPObjectStatus { Online, Disabled }
+    public enum SPObjectStatus { Online }
 
     public class SPFarm
     {
@@ -128,17 +128,11 @@ namespace Microsoft.SharePoint.Administration
         public SPFeatureDefinitionCollection FeatureDefinitions { get; private set; }
     }
 
-    public class SPFeatureDefinitionCollection : List<SPFeatureDefinition>
+    public class SPFeatureDefinitionCollection : SPBaseCollection<SPFeatureDefinition>
     {
         public SPFeatureDefinition this[Guid featureId]
         {
-            get
-            {
-                SPFeatureDefinition definition = Find(delegate(SPFeatureDefinition d) { return d.Id == featureId; });
-                if (definition == null)
-                    throw new ArgumentException("Feature not installed: " + featureId);
-                return definition;
-            }
+            get { return Get(delegate(SPFeatureDefinition d) { return d.Id == featureId; }, featureId); }
         }
 
         /// <summary>

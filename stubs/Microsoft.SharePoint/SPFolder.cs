@@ -50,26 +50,44 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPFolderCollection : List<SPFolder>
+    /// <summary>
+    /// Stand-in: folders or files, found by name whatever its case.
+    /// </summary>
+    public class SPNamedCollection<T> : SPBaseCollection<T> where T : class
+    {
+        readonly Converter<T, string> nameOf;
+
+        internal SPNamedCollection(Converter<T, string> nameOf)
+        {
+            this.nameOf = nameOf;
+        }
+
+        public T this[string name]
+        {
+            get { return Get(Named(name), name); }
+        }
+
+        internal T Find(string name)
+        {
+            return Find(Named(name));
+        }
+
+        Predicate<T> Named(string name)
+        {
+            return delegate(T item) { return string.Compare(nameOf(item), name, true) == 0; };
+        }
+    }
+
+    public class SPFolderCollection : SPNamedCollection<SPFolder>
     {
         readonly SPWeb web;
         readonly SPFolder parent;
 
         internal SPFolderCollection(SPWeb web, SPFolder parent)
+            : base(delegate(SPFolder f) { return f.Name; })
         {
             this.web = web;
             this.parent = parent;
-        }
-
-        public SPFolder this[string name]
-        {
-            get
-            {
-                SPFolder folder = Find(name);
-                if (folder == null)
-                    throw new ArgumentException("No folder " + name);
-                return folder;
-            }
         }
 
         public SPFolder Add(string name)
@@ -77,11 +95,6 @@ namespace Microsoft.SharePoint
             SPFolder folder = new SPFolder(web, parent, name);
             Add(folder);
             return folder;
-        }
-
-        internal SPFolder Find(string name)
-        {
-            return Find(delegate(SPFolder f) { return string.Compare(f.Name, name, true) == 0; });
         }
     }
 
@@ -115,24 +128,14 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPFileCollection : List<SPFile>
+    public class SPFileCollection : SPNamedCollection<SPFile>
     {
         readonly SPFolder folder;
 
         internal SPFileCollection(SPFolder folder)
+            : base(delegate(SPFile f) { return f.Name; })
         {
             this.folder = folder;
-        }
-
-        public SPFile this[string name]
-        {
-            get
-            {
-                SPFile file = Find(name);
-                if (file == null)
-                    throw new ArgumentException("No file " + name);
-                return file;
-            }
         }
 
         public SPFile Add(string name, byte[] content)
@@ -148,22 +151,15 @@ namespace Microsoft.SharePoint
         }
 
         /// <summary>
-        /// Stores the whole stream, from its start.
+        /// Stores the whole stream, from its start, in place of a file of that name.
         /// </summary>
         public SPFile Add(string name, Stream stream, bool overwrite)
         {
-            if (!overwrite && Find(name) != null)
-                throw new SPException("File " + name + " exists");
             MemoryStream copy = new MemoryStream();
             if (stream.CanSeek)
                 stream.Position = 0;
             stream.CopyTo(copy);
             return Add(name, copy.ToArray());
-        }
-
-        internal SPFile Find(string name)
-        {
-            return Find(delegate(SPFile f) { return string.Compare(f.Name, name, true) == 0; });
         }
     }
 }

@@ -9,9 +9,24 @@ namespace Microsoft.SharePoint
 
     public enum SPListTemplateType { GenericList = 100, DocumentLibrary = 101 }
 
-    public enum SPFieldType { Integer = 1, Text = 2, Note = 3, DateTime = 4, Counter = 5, Number = 9, Currency = 10, Computed = 12, File = 18, Attachments = 19, User = 20 }
+    public enum SPFieldType { Text = 2, Note = 3, DateTime = 4, Currency = 10, Computed = 12, File = 18, Attachments = 19, User = 20 }
 
-    public class SPListCollection : List<SPList>
+    /// <summary>
+    /// Stand-in: the objects of a collection, whose indexers throw ArgumentException for what is
+    /// missing.
+    /// </summary>
+    public class SPBaseCollection<T> : List<T> where T : class
+    {
+        internal T Get(Predicate<T> match, object key)
+        {
+            T item = Find(match);
+            if (item == null)
+                throw new ArgumentException(typeof(T).Name + " not found: " + key);
+            return item;
+        }
+    }
+
+    public class SPListCollection : SPBaseCollection<SPList>
     {
         readonly SPWeb web;
 
@@ -27,7 +42,7 @@ namespace Microsoft.SharePoint
 
         public SPList this[Guid id]
         {
-            get { return Get(delegate(SPList l) { return l.ID == id; }, id.ToString()); }
+            get { return Get(delegate(SPList l) { return l.ID == id; }, id); }
         }
 
         public Guid Add(string title, string description, SPListTemplateType templateType)
@@ -35,14 +50,6 @@ namespace Microsoft.SharePoint
             SPList list = new SPList(web, title, templateType == SPListTemplateType.DocumentLibrary ? SPBaseType.DocumentLibrary : SPBaseType.GenericList);
             Add(list);
             return list.ID;
-        }
-
-        SPList Get(Predicate<SPList> match, string name)
-        {
-            SPList list = Find(match);
-            if (list == null)
-                throw new ArgumentException("No list " + name);
-            return list;
         }
     }
 
@@ -65,7 +72,6 @@ namespace Microsoft.SharePoint
             {
                 Fields.Add(new SPField(Guid.NewGuid(), computed, computed.StartsWith("LinkTitle") ? "Title" : "Name", SPFieldType.Computed, true));
             }
-            Fields.Add(new SPField(Guid.NewGuid(), "Attachments", "Attachments", SPFieldType.Attachments, false));
             ContentTypes = new SPContentTypeCollection(this);
             Items = new SPListItemCollection(this);
             Views = new SPViewCollection();
@@ -96,10 +102,7 @@ namespace Microsoft.SharePoint
 
         public SPListItem GetItemById(int id)
         {
-            SPListItem item = Items.Find(delegate(SPListItem i) { return i.ID == id; });
-            if (item == null)
-                throw new ArgumentException("No item " + id);
-            return item;
+            return Items.Get(delegate(SPListItem i) { return i.ID == id; }, id);
         }
 
         /// <summary>
@@ -140,25 +143,16 @@ namespace Microsoft.SharePoint
         public bool Hidden { get; set; }
     }
 
-    public class SPFieldCollection : List<SPField>
+    public class SPFieldCollection : SPBaseCollection<SPField>
     {
         public SPField this[Guid id]
         {
-            get
-            {
-                SPField field = Find(delegate(SPField f) { return f.Id == id; });
-                if (field == null)
-                    throw new ArgumentException("No field " + id);
-                return field;
-            }
+            get { return Get(delegate(SPField f) { return f.Id == id; }, id); }
         }
 
         public SPField GetFieldByInternalName(string internalName)
         {
-            SPField field = Find(delegate(SPField f) { return f.InternalName == internalName; });
-            if (field == null)
-                throw new ArgumentException("No field " + internalName);
-            return field;
+            return Get(delegate(SPField f) { return f.InternalName == internalName; }, internalName);
         }
 
         /// <summary>
@@ -259,7 +253,7 @@ namespace Microsoft.SharePoint
     {
     }
 
-    public class SPListItemCollection : List<SPListItem>
+    public class SPListItemCollection : SPBaseCollection<SPListItem>
     {
         readonly SPList list;
         int lastId;
@@ -369,19 +363,13 @@ namespace Microsoft.SharePoint
     {
     }
 
-    public class SPViewCollection : List<SPView>
+    public class SPViewCollection : SPBaseCollection<SPView>
     {
         public enum SPViewType { Html, Grid }
 
         public SPView this[Guid id]
         {
-            get
-            {
-                SPView view = Find(delegate(SPView v) { return v.ID == id; });
-                if (view == null)
-                    throw new ArgumentException("No view " + id);
-                return view;
-            }
+            get { return Get(delegate(SPView v) { return v.ID == id; }, id); }
         }
 
         public SPView Add(string strViewName, StringCollection strCollViewFields, string strQuery, uint iRowLimit, bool bPaged, bool bMakeViewDefault, SPViewType type, bool bPersonalView)

@@ -93,7 +93,7 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPUserCollection : List<SPUser>
+    public class SPUserCollection : SPBaseCollection<SPUser>
     {
         readonly SPWeb web;
 
@@ -104,13 +104,7 @@ namespace Microsoft.SharePoint
 
         public SPUser this[string loginName]
         {
-            get
-            {
-                SPUser user = Find(delegate(SPUser u) { return string.Compare(u.LoginName, loginName, true) == 0; });
-                if (user == null)
-                    throw new SPException("User cannot be found: " + loginName);
-                return user;
-            }
+            get { return Get(delegate(SPUser u) { return string.Compare(u.LoginName, loginName, true) == 0; }, loginName); }
         }
 
         public void Add(string loginName, string email, string name, string notes)
@@ -119,7 +113,7 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPGroupCollection : List<SPGroup>
+    public class SPGroupCollection : SPBaseCollection<SPGroup>
     {
         readonly SPWeb web;
 
@@ -130,13 +124,7 @@ namespace Microsoft.SharePoint
 
         public SPGroup this[string name]
         {
-            get
-            {
-                SPGroup group = Find(delegate(SPGroup g) { return string.Compare(g.Name, name, true) == 0; });
-                if (group == null)
-                    throw new SPException("Group cannot be found: " + name);
-                return group;
-            }
+            get { return Get(delegate(SPGroup g) { return string.Compare(g.Name, name, true) == 0; }, name); }
         }
 
         public void Add(string name, SPPrincipal owner, SPUser defaultUser, string description)

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Web;
-using Microsoft.SharePoint.Administration;
 
 namespace Microsoft.SharePoint
 {

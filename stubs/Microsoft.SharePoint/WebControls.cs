@@ -12,7 +12,7 @@ namespace Microsoft.SharePoint.WebControls
 
     public enum PermissionContext { CurrentList }
 
-    public enum PermissionMode { All, Any }
+    public enum PermissionMode { Any }
 
     public class LayoutsPageBase : Page
     {

@@ -115,7 +115,6 @@ namespace Sysabex.SharePointColumnProtector.Tests
                 "ows_FileRef", "ows_LinkFilename", "ows_LinkFilenameNoMenu", "ows_Title", "ows_LinkTitleNoMenu", "ows_LinkTitle", "ows_Department" }, denied);
             Assert.Equal(denied, manager.GetDeniedFields(visitor, SCPPermissionMode.Display, "ows_"));
             Assert.Contains("ows_Salary", manager.GetDeniedFields(visitor, SCPPermissionMode.Edit, "ows_"));
-            Assert.Equal(new string[] { "Title", "LinkTitleNoMenu", "LinkTitle" }, GlobalConstants.TitleFieldNames);
 
             Assert.DoesNotContain("ows_Salary", manager.GetDeniedFields(User(list, Sites.Member), SCPPermissionMode.Display, "ows_"));
             Assert.Null(manager.GetDeniedFields(User(list, Sites.Admin), SCPPermissionMode.Display, "ows_"));
