@@ -137,7 +137,7 @@ namespace Microsoft.SharePoint
 
         public Guid Id { get; private set; }
         public string InternalName { get; private set; }
-        public string Title { get; set; }
+        public string Title { get; private set; }
         public SPFieldType Type { get; private set; }
         public bool ReadOnlyField { get; set; }
         public bool Hidden { get; set; }
@@ -194,7 +194,7 @@ namespace Microsoft.SharePoint
         }
 
         public SPContentTypeId Id { get; private set; }
-        public string Name { get; set; }
+        public string Name { get; private set; }
         public SPList ParentList { get; private set; }
         public SPFieldLinkCollection FieldLinks { get; private set; }
 

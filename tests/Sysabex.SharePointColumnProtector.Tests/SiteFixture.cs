@@ -47,8 +47,9 @@ namespace Sysabex.SharePointColumnProtector.Tests
                 throw new InvalidOperationException("stubs/start did not serve the site");
             Url = "http://127.0.0.1:" + port;
             SiteFolder = Path.Combine(Path.GetTempPath(), "scp-site-" + port, "site");
-            EmployeesId = Regex.Match(Get(Sites.Admin, "/"), "List=\\{([^}]*)\\}\">Employees").Groups[1].Value;
-            DocumentsId = Regex.Match(Get(Sites.Admin, "/"), "List=\\{([^}]*)\\}\">Shared Documents").Groups[1].Value;
+            string home = Get(Sites.Admin, "/");
+            EmployeesId = Regex.Match(home, "List=\\{([^}]*)\\}\">Employees").Groups[1].Value;
+            DocumentsId = Regex.Match(home, "List=\\{([^}]*)\\}\">Shared Documents").Groups[1].Value;
             SetFeature(true);
         }
 
