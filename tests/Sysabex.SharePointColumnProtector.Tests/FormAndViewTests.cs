@@ -74,6 +74,7 @@ namespace Sysabex.SharePointColumnProtector.Tests
 
                 Assert.Contains("<div class=\"ms-createdmodified\">Created at ", Form(Sites.Visitor, site.EmployeesId, "ID=1&Mode=Display"));
                 Assert.Contains("<div class=\"ms-createdmodified\">Created at ", Form(Sites.Member, site.EmployeesId, "ID=3&Mode=Edit"));
+                Assert.Contains("<div class=\"ms-createdmodified\">Created at ", Form(Sites.Visitor, site.DocumentsId, "ID=1&Mode=Display"));
             }
             finally
             {
