@@ -127,9 +127,9 @@ namespace Sysabex.SharePointColumnProtector.Business
             {
                 if (contentTypeConfigurationCacheKey == null)
                 {
-                    // The key holds only the list title, so two lists with the same title on
-                    // different sites share one cached configuration.
-                    contentTypeConfigurationCacheKey = "ContentTypeConfigurationCacheKey" + List.Title;
+                    // The key holds the list's id, so lists with the same title on different
+                    // sites keep their own cached configuration.
+                    contentTypeConfigurationCacheKey = "ContentTypeConfigurationCacheKey" + ListID;
                 }
                 return contentTypeConfigurationCacheKey;
             }
@@ -145,12 +145,15 @@ namespace Sysabex.SharePointColumnProtector.Business
                 if (this.contentTypeCollection == null)
                 {
                     // The array is taken once from the configuration and the names are refreshed
-                    // from the live list, so renamed content types show their current name.
+                    // from the live list, so renamed content types show their current name; one
+                    // that the list no longer holds keeps its stored name.
                     this.contentTypeCollection = this.contentTypeConfiguration.ContentTypes;
                     // to get the lastest content type name
                     foreach (ContentType contentType in contentTypeCollection)
                     {
-                        contentType.Name = List.ContentTypes[new SPContentTypeId(contentType.Id)].Name;
+                        SPContentType spContentType = List.ContentTypes[new SPContentTypeId(contentType.Id)];
+                        if (spContentType != null)
+                            contentType.Name = spContentType.Name;
                     }
                 }
                 return this.contentTypeCollection;
@@ -308,6 +311,8 @@ namespace Sysabex.SharePointColumnProtector.Business
         {
             MemoryStream stream = new MemoryStream();
             SerializeCTC(stream, ctc);
+            // Rewound, so the file is written from the start of the serialized configuration.
+            stream.Position = 0;
 
             // The file is written during a GET request, which SharePoint refuses unless unsafe
             // updates are allowed for the web.
@@ -697,7 +702,8 @@ namespace Sysabex.SharePointColumnProtector.Business
                             spField = List.Fields[new Guid("8c06beca-0777-48f7-91c7-6da68bc07b69")];
                         }
                         //If gridmode is on and the user does not have edit rights to the field and the field is not read only
-                        if (gridMode && !Edit(spField, user) && !spField.ReadOnlyField)
+                        //(a field that this content type does not configure is left to the others)
+                        if (gridMode && Field.Get(ContentType.Fields, spField.Id) != null && !Edit(spField, user) && !spField.ReadOnlyField)
                         {
                             return true;
                         }
@@ -754,9 +760,9 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// </summary>
         public void Synchronize()
         {
-            // The || short-circuits: when the first step finds a fix, SynchronizeContentTypes does
-            // not run until a later call.
-            if (SynchronizeContentTypesToFields() || SynchronizeContentTypes())
+            // The | does not short-circuit: both steps run, and the file is saved if either fixed
+            // anything.
+            if (SynchronizeContentTypesToFields() | SynchronizeContentTypes())
             {
                 this.SaveCTCToFile(contentTypeConfiguration, this.Web);
             }
@@ -789,9 +795,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                         // are hidden together and placed at the start of the list.
                         if (field.InternalName == "Title")
                         {
-                            // The check looks for the bare internal name, but only prefixed names
-                            // are added, so with a prefix duplicates can be added.
-                            if (!returnList.Contains(field.InternalName))
+                            if (!returnList.Contains(prefix + field.InternalName))
                             {
                                 returnList.InsertRange(0, AddPrefix(GlobalConstants.TitleFieldNames, prefix));
                                 continue;
@@ -799,7 +803,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                         }
                         if (field.InternalName == "FileRef")
                         {
-                            if (!returnList.Contains(field.InternalName))
+                            if (!returnList.Contains(prefix + field.InternalName))
                             {
                                 returnList.InsertRange(0, AddPrefix(GlobalConstants.FileFieldNames, prefix));
                                 continue;
@@ -807,13 +811,13 @@ namespace Sysabex.SharePointColumnProtector.Business
                         }
                         if (field.InternalName == "Created")
                         {
-                            if (!returnList.Contains(field.InternalName))
+                            if (!returnList.Contains(prefix + field.InternalName))
                             {
                                 returnList.InsertRange(0, AddPrefix(GlobalConstants.MetadataFieldNames, prefix));
                                 continue;
                             }
                         }
-                        if (!returnList.Contains(field.InternalName))
+                        if (!returnList.Contains(prefix + field.InternalName))
                         {
                             returnList.Add(prefix + field.InternalName);
                         }

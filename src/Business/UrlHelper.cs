@@ -78,9 +78,9 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// <returns></returns>
         public static string GetAbsoluteUrl(SPWeb web, HttpContext context, bool encoded)
         {
-            // Joins the web URL with the request path and query; if web.Url has a path, that path
-            // appears twice unless the request path omits it.
-            string absoluteUrl = web.Url + context.Request.Url.PathAndQuery;
+            // Joins the scheme and host of the web URL with the request path and query, which
+            // already holds a sub-site's path.
+            string absoluteUrl = new Uri(web.Url).GetLeftPart(UriPartial.Authority) + context.Request.Url.PathAndQuery;
             if (!encoded)
             {
                 return absoluteUrl;

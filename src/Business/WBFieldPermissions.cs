@@ -178,9 +178,9 @@ namespace Sysabex.SharePointColumnProtector.Business
                 {
                     for (Int32 i = 0; i < _prin.Count; i++)
                     {
-                        // Substring match, not an exact list match: principal "Team" matches an
-                        // Allow text of "Team A;Team B".
-                        if (allow.IndexOf(_prin[i]) > -1)
+                        // Exact match against the ';'-separated names, so principal "Team" does
+                        // not match an Allow text of "Team A;Team B".
+                        if (Array.IndexOf(allow.Split(';'), _prin[i]) > -1)
                         {
                             b = true;
                             break;
@@ -191,7 +191,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                 {
                     for (Int32 i = 0; i < _prin.Count; i++)
                     {
-                        if (disallow.IndexOf(_prin[i]) > -1)
+                        if (Array.IndexOf(disallow.Split(';'), _prin[i]) > -1)
                         {
                             b = false;
                             break;
@@ -208,8 +208,8 @@ namespace Sysabex.SharePointColumnProtector.Business
         }
 
         /// <summary>
-        /// Mirrors _IsItemAllowed using the EditForm section; the Allow, Disallow and substring
-        /// rules are identical.
+        /// Mirrors _IsItemAllowed using the EditForm section; the Allow, Disallow and name
+        /// matching rules are identical.
         /// </summary>
         private bool _IsEditAllowed(String listFieldInternalName, XmlDocument doc)
         {
@@ -227,7 +227,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                 {
                     for (Int32 i = 0; i < _prin.Count; i++)
                     {
-                        if (allow.IndexOf(_prin[i]) > -1)
+                        if (Array.IndexOf(allow.Split(';'), _prin[i]) > -1)
                         {
                             b = true;
                             break;
@@ -238,7 +238,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                 {
                     for (Int32 i = 0; i < _prin.Count; i++)
                     {
-                        if (disallow.IndexOf(_prin[i]) > -1)
+                        if (Array.IndexOf(disallow.Split(';'), _prin[i]) > -1)
                         {
                             b = false;
                             break;

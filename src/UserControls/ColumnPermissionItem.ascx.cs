@@ -208,9 +208,9 @@ namespace Sysabex.SharePointColumnProtector.UserControls
         }
         public bool ReadOnly
         {
-            // Throws until DataBind has written hidReadOnly, so OnPreRender relies on DataBind
-            // running earlier in the lifecycle.
-            get { return bool.Parse(hidReadOnly.Value); }
+            // Empty until DataBind has written hidReadOnly (it writes nothing without a
+            // ColumnPermission), and then the column is not read-only.
+            get { return hidReadOnly.Value.Length > 0 && bool.Parse(hidReadOnly.Value); }
         }
 
         public ColumnPermission ColumnPermission

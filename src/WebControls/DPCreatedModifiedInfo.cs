@@ -60,10 +60,9 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             //Due to no access to the base WebControl, we have to implement some code again
             //ContentTypeId
             String contentTypeId;
-            // A ContentTypeID in the query string takes precedence; otherwise the item's content
-            // type is used, or the list's first content type when the item has none, as on a new
-            // form.
-            if (Page.Request.QueryString["ContentTypeID"] == null)
+            // A ContentTypeID in the query string takes precedence on a new form; otherwise the
+            // item's content type is used, or the list's first content type when the item has none.
+            if (Page.Request.QueryString["ContentTypeID"] == null || SPContext.Current.FormContext.FormMode != SPControlMode.New)
             {
                 if (this.ListItem.ContentType == null)
                 {

@@ -218,9 +218,9 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             foreach (SPRoleAssignment roleAssignment in list.RoleAssignments)
             {
                 RoleAssignment ra = new RoleAssignment(roleAssignment);
-                // This is a substring test on the comma-joined string, so a name contained inside
-                // a longer login is treated as already present and skipped.
-                if (!base.CommaSeparatedAccounts.Contains(ra.LoginName))
+                // Each comma-separated name is compared whole, so a name contained inside a longer
+                // login is still added.
+                if (Array.IndexOf(base.CommaSeparatedAccounts.Split(','), ra.LoginName) < 0)
                 {
                     // If CommaSeparatedAccounts starts empty, the result begins with a leading
                     // comma; GetArray drops that empty entry when it splits.

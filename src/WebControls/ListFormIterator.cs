@@ -28,13 +28,13 @@ namespace Sysabex.SharePointColumnProtector.WebControls
         protected override void CreateChildControls()
         {
             // Content type id whose rules drive this form: a valid ContentTypeID query value
-            // outside display mode, else the item's own type, else the list's first type.
+            // in new mode, else the item's own type, else the list's first type.
             string contetTypeID = null;
             //code for supporting Content Type ID querystring; it must name a content type of this list
             string requestedContentTypeID = Page.Request.QueryString["ContentTypeID"];
-            // Display mode ignores the query value so a viewed item is always judged by its own
-            // content type.
-            if (requestedContentTypeID != null && SPContext.Current.FormContext.FormMode != SPControlMode.Display)
+            // Only a new item takes the query value; a viewed or edited item is always judged by
+            // its own content type.
+            if (requestedContentTypeID != null && SPContext.Current.FormContext.FormMode == SPControlMode.New)
             {
                 SPContentType requestedContentType = GetListContentType(requestedContentTypeID);
                 if (requestedContentType != null)

@@ -151,13 +151,11 @@ namespace Microsoft.SharePoint
         }
 
         /// <summary>
-        /// Stores the whole stream, from its start, in place of a file of that name.
+        /// Stores the rest of the stream, from where it stands, in place of a file of that name.
         /// </summary>
         public SPFile Add(string name, Stream stream, bool overwrite)
         {
             MemoryStream copy = new MemoryStream();
-            if (stream.CanSeek)
-                stream.Position = 0;
             stream.CopyTo(copy);
             return Add(name, copy.ToArray());
         }

@@ -53,6 +53,18 @@ namespace Sysabex.SharePointColumnProtector.Tests
         }
 
         [Fact]
+        public void LoadConfiguration_KeepsListsOfOneTitleOnTwoSitesApart()
+        {
+            SPList list = Sites.NewList(SPListTemplateType.GenericList);
+            Loaded(list);
+            SPWeb otherWeb = SPSite.Add().RootWeb;
+            SPList other = otherWeb.Lists[otherWeb.Lists.Add(list.Title, string.Empty, SPListTemplateType.GenericList)];
+            Sites.AddContentType(other, "0x01", "Item", "Title");
+
+            Assert.Equal(new string[] { "0x01" }, Ids(Loaded(other)));
+        }
+
+        [Fact]
         public void LoadConfiguration_KeepsALibrarysFileInItsFormsFolder()
         {
             SPList library = Sites.NewList(SPListTemplateType.DocumentLibrary);

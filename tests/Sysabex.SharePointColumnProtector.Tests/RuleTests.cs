@@ -90,6 +90,8 @@ namespace Sysabex.SharePointColumnProtector.Tests
             SPUser member = User(list, Sites.Member);
             Assert.False(manager.ViewDisallowed(salarySheet, member, false));
             Assert.True(manager.ViewDisallowed(departments, member, false));
+            manager.UpdateAvailablity("0x01", true);
+            Assert.False(manager.ViewDisallowed(salarySheet, member, false));
 
             Assert.False(manager.ViewDisallowed(departments, User(list, Sites.Admin), true));
         }
@@ -118,6 +120,10 @@ namespace Sysabex.SharePointColumnProtector.Tests
 
             Assert.DoesNotContain("ows_Salary", manager.GetDeniedFields(User(list, Sites.Member), SCPPermissionMode.Display, "ows_"));
             Assert.Null(manager.GetDeniedFields(User(list, Sites.Admin), SCPPermissionMode.Display, "ows_"));
+
+            list.ContentTypes.RemoveAt(0);
+            visitor = User(list, Sites.Visitor);
+            Assert.Equal(denied, new ContentTypeManager(list.ParentWeb, list.ID, Sites.EmployeeType).GetDeniedFields(visitor, SCPPermissionMode.Display, "ows_"));
         }
 
         /// <summary>
@@ -151,7 +157,8 @@ namespace Sysabex.SharePointColumnProtector.Tests
             SPList list = Sites.NewList(SPListTemplateType.GenericList);
             SPListItem item = WorkBoxItem(list,
                 "<ListField Name=\"Salary\"><DispForm><Allow /><Disallow>contoso\\visitor</Disallow></DispForm><EditForm><Allow /><Disallow /></EditForm></ListField>" +
-                "<ListField Name=\"Department\"><DispForm><Allow>Team Members</Allow><Disallow /></DispForm><EditForm><Allow /><Disallow>Team Members</Disallow></EditForm></ListField>");
+                "<ListField Name=\"Department\"><DispForm><Allow>Team Members</Allow><Disallow /></DispForm><EditForm><Allow /><Disallow>Team Members</Disallow></EditForm></ListField>" +
+                "<ListField Name=\"Notes\"><DispForm><Allow>Team Members Leads;contoso\\visitor</Allow><Disallow /></DispForm><EditForm><Allow /><Disallow>contoso\\visitors</Disallow></EditForm></ListField>");
 
             WBFieldPermissions visitor = WorkBoxAs(item, Sites.Visitor);
             Assert.True(visitor.IsWorkBox);
@@ -160,11 +167,14 @@ namespace Sysabex.SharePointColumnProtector.Tests
             Assert.False(visitor.IsListFieldDisplayAllowed("Department"));
             Assert.True(visitor.IsListFieldEditAllowed("Department"));
             Assert.True(visitor.IsListFieldDisplayAllowed("Title"));
+            Assert.True(visitor.IsListFieldDisplayAllowed("Notes"));
+            Assert.True(visitor.IsListFieldEditAllowed("Notes"));
 
             WBFieldPermissions member = WorkBoxAs(item, Sites.Member);
             Assert.True(member.IsListFieldDisplayAllowed("Salary"));
             Assert.True(member.IsListFieldDisplayAllowed("Department"));
             Assert.False(member.IsListFieldEditAllowed("Department"));
+            Assert.False(member.IsListFieldDisplayAllowed("Notes"));
         }
 
         [Fact]

@@ -31,8 +31,7 @@ namespace Sysabex.SharePointColumnProtector.Tests
         /// <summary>
         /// A list open to contoso\admin (full control), Team Members (contoso\member, contribute)
         /// and Team Visitors (contoso\visitor, read), with the content types Item (Title) and
-        /// Employee (Title, Department, Salary), and contoso\admin signed in. Each list has its own
-        /// title, as the product caches a configuration by list title.
+        /// Employee (Title, Department, Salary), and contoso\admin signed in.
         /// </summary>
         internal static SPList NewList(SPListTemplateType template)
         {
@@ -80,7 +79,7 @@ namespace Sysabex.SharePointColumnProtector.Tests
         /// </summary>
         internal static void ForgetCachedConfiguration(SPList list)
         {
-            HttpRuntime.Cache.Remove("ContentTypeConfigurationCacheKey" + list.Title);
+            HttpRuntime.Cache.Remove("ContentTypeConfigurationCacheKey" + list.ID);
         }
     }
 }
