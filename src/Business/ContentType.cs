@@ -108,7 +108,7 @@ namespace Sysabex.SharePointColumnProtector.Business
 
             // This field is fetched from the list by fixed ID and always appended last; the
             // indexer throws if the list lacks it.
-            SPField isReadonlyField = spList.Fields[new Guid("8c06beca-0777-48f7-91c7-6da68bc07b69")];
+            SPField isReadonlyField = spList.Fields[new Guid(GlobalConstants.CreatedFieldId)];
             Field f1 = new Field(isReadonlyField, spList);
             fields.Add(f1);
             this.Fields = fields.ToArray();

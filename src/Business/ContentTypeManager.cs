@@ -386,14 +386,13 @@ namespace Sysabex.SharePointColumnProtector.Business
                 SPField spField = this.List.Fields[f.Id];
                 string title = spField.Title;
                 //special case for created info field 
-                string createdInfoFieldGuid = "8c06beca-0777-48f7-91c7-6da68bc07b69";
                 // The created-info field gets a resource title in place of its own.
-                if (createdInfoFieldGuid.CompareTo(f.Id.ToString()) == 0)
+                if (GlobalConstants.CreatedFieldId.CompareTo(f.Id.ToString()) == 0)
                 {
                     title = Sysabex_SharePointColumnProtector.CreatedInfoField_Title;
                 }
                 // Created By and Modified By are left out of the permission list.
-                if ("Created_x0020_By".CompareTo(spField.InternalName) != 0 && "Modified_x0020_By".CompareTo(spField.InternalName) != 0)
+                if (GlobalConstants.CreatedByField.CompareTo(spField.InternalName) != 0 && GlobalConstants.ModifiedByField.CompareTo(spField.InternalName) != 0)
                 {
                     int index = GetFieldOrder(spContentType, spField.Id);
                     ColumnPermission columnPermission = new ColumnPermission(title, f.Id,
@@ -684,7 +683,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                         {
                             // LinkTitle columns are checked against the rules of the Title field
                             // they show.
-                            spField = List.Fields[new Guid("fa564e0f-0c70-4ab9-b863-0177e6ddd247")];
+                            spField = List.Fields[new Guid(GlobalConstants.TitleFieldId)];
                         }
 
                         //If the view field is the Name field and display as LinkToDocument is enabled
@@ -692,14 +691,14 @@ namespace Sysabex.SharePointColumnProtector.Business
                         {
                             // LinkFilename columns are checked against the rules of the file name
                             // field they show.
-                            spField = List.Fields[new Guid("8553196d-ec8d-4564-9861-3dbe931050c8")];
+                            spField = List.Fields[new Guid(GlobalConstants.FileLeafRefFieldId)];
                         }
 
                         if (IsCreatedInfoField(viewField))
                         {
                             // Created, Modified, Author, Editor and version columns are all
                             // checked under the one created-info field entry.
-                            spField = List.Fields[new Guid("8c06beca-0777-48f7-91c7-6da68bc07b69")];
+                            spField = List.Fields[new Guid(GlobalConstants.CreatedFieldId)];
                         }
                         //If gridmode is on and the user does not have edit rights to the field and the field is not read only
                         //(a field that this content type does not configure is left to the others)
@@ -729,12 +728,12 @@ namespace Sysabex.SharePointColumnProtector.Business
 
         static bool IsLinkFilenameNoMenuField(string viewField)
         {
-            return string.Compare(viewField, "LinkFilenameNoMenu", false) == 0 || string.Compare(viewField, "LinkFilename", false) == 0;
+            return string.Compare(viewField, GlobalConstants.LinkFilenameNoMenuField, false) == 0 || string.Compare(viewField, GlobalConstants.LinkFilenameField, false) == 0;
         }
 
         static bool IsLinkTitleField(string viewField)
         {
-            return string.Compare(viewField, "LinkTitle", false) == 0 || string.Compare(viewField, "LinkTitleNoMenu", false) == 0;
+            return string.Compare(viewField, GlobalConstants.LinkTitleField, false) == 0 || string.Compare(viewField, GlobalConstants.LinkTitleNoMenuField, false) == 0;
         }
 
         /// <summary>
@@ -744,11 +743,11 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// <returns></returns>
         public static bool IsCreatedInfoField(string fieldName)
         {
-            if (string.Compare(fieldName, "Created", false) == 0 ||
-                       string.Compare(fieldName, "Modified", false) == 0 ||
-                       string.Compare(fieldName, "Author", false) == 0 ||
-                       string.Compare(fieldName, "_UIVersionString", false) == 0 ||
-                       string.Compare(fieldName, "Editor", false) == 0)
+            if (string.Compare(fieldName, GlobalConstants.CreatedField, false) == 0 ||
+                       string.Compare(fieldName, GlobalConstants.ModifiedField, false) == 0 ||
+                       string.Compare(fieldName, GlobalConstants.AuthorField, false) == 0 ||
+                       string.Compare(fieldName, GlobalConstants.UiVersionStringField, false) == 0 ||
+                       string.Compare(fieldName, GlobalConstants.EditorField, false) == 0)
             {
                 return true;
             }
@@ -793,7 +792,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                     {
                         // Title, FileRef and Created stand for groups of related view columns that
                         // are hidden together and placed at the start of the list.
-                        if (field.InternalName == "Title")
+                        if (field.InternalName == GlobalConstants.TitleField)
                         {
                             if (!returnList.Contains(prefix + field.InternalName))
                             {
@@ -801,7 +800,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                                 continue;
                             }
                         }
-                        if (field.InternalName == "FileRef")
+                        if (field.InternalName == GlobalConstants.FileRefField)
                         {
                             if (!returnList.Contains(prefix + field.InternalName))
                             {
@@ -809,7 +808,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                                 continue;
                             }
                         }
-                        if (field.InternalName == "Created")
+                        if (field.InternalName == GlobalConstants.CreatedField)
                         {
                             if (!returnList.Contains(prefix + field.InternalName))
                             {

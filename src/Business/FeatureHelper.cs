@@ -21,7 +21,7 @@ namespace Sysabex.SharePointColumnProtector.Business
 
         public static bool ScpFeatureActivated(SPContext context)
         {
-            return FeatureActivated(context.Site, new Guid("B5367BEA-0E97-4743-9216-19B90240F105")); //SCP Feature
+            return FeatureActivated(context.Site, new Guid(GlobalConstants.ScpFeatureId));
         }
     }
 }

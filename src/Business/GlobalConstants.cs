@@ -38,14 +38,14 @@ namespace Sysabex.SharePointColumnProtector.Business
 		internal const string SystemAccountName = @"SHAREPOINT\system";
 
 		//Never change SharePoint GUIDs
-		internal const string SystemListGuidOne = "B5367BEA-0E97-4743-9216-19B90240F105";
-		internal const string SystemListGuidTwo = "fa564e0f-0c70-4ab9-b863-0177e6ddd247";
+		internal const string ScpFeatureId = "B5367BEA-0E97-4743-9216-19B90240F105";
+		internal const string TitleFieldId = "fa564e0f-0c70-4ab9-b863-0177e6ddd247";
 
 		internal const string TitleField = "Title";
 		internal const string LinkTitleNoMenuField = "LinkTitleNoMenu";
 		internal const string LinkTitleField = "LinkTitle";
 
-		internal const string SystemListGuidThree = "8c06beca-0777-48f7-91c7-6da68bc07b69";
+		internal const string CreatedFieldId = "8c06beca-0777-48f7-91c7-6da68bc07b69";
 
 		internal const string CreatedField = "Created";
 		internal const string ModifiedField = "Modified";
@@ -60,20 +60,16 @@ namespace Sysabex.SharePointColumnProtector.Business
 		internal const string CreatedDateField = "Created_x0020_Date";
 		internal const string ModifiedByField = "Modified_x0020_By";
 
-		internal const string SystemListGuidFour = "8553196d-ec8d-4564-9861-3dbe931050c8";
+		internal const string FileLeafRefFieldId = "8553196d-ec8d-4564-9861-3dbe931050c8";
 
 		internal const string FileRefField = "FileRef";
 		internal const string LinkFilenameField = "LinkFilename";
 		internal const string LinkFilenameNoMenuField = "LinkFilenameNoMenu";
 
-		/// <summary>
-		/// These arrays repeat the single name constants above, so a change to one name has to be
-		/// made in both places.
-		/// </summary>
-		internal static string[] TitleFieldNames = new string[] { "Title", "LinkTitleNoMenu", "LinkTitle" };
+		internal static string[] TitleFieldNames = new string[] { TitleField, LinkTitleNoMenuField, LinkTitleField };
 
-		internal static string[] MetadataFieldNames = new string[] { "Created", "Modified", "Author", "Editor", "_UIVersionString", "Created_x0020_By", "Modified_x0020_By", "Created_x0020_Date" };
+		internal static string[] MetadataFieldNames = new string[] { CreatedField, ModifiedField, AuthorField, EditorField, UiVersionStringField, CreatedByField, ModifiedByField, CreatedDateField };
 
-		internal static string[] FileFieldNames = new string[] { "FileRef", "LinkFilename", "LinkFilenameNoMenu" };
+		internal static string[] FileFieldNames = new string[] { FileRefField, LinkFilenameField, LinkFilenameNoMenuField };
 	}
 }

@@ -90,7 +90,7 @@ namespace Sysabex.SharePointColumnProtector.Business
                 return false;
 
             //dubious sharepoint/system user, skipping it
-            if (user.LoginName== "SHAREPOINT\\system")
+            if (user.LoginName== GlobalConstants.SystemAccountName)
             {
                 return true;
             }

@@ -125,7 +125,7 @@ namespace Sysabex.SharePointColumnProtector.Business
         public static Guid GetListID(HttpRequest request)
         {
             Guid listID;
-            string listIDString = GetQueryValue(request, "List", Sysabex_SharePointColumnProtector.Exception_ListIDNotExistMsg);
+            string listIDString = GetQueryValue(request, GlobalConstants.QueryListKey, Sysabex_SharePointColumnProtector.Exception_ListIDNotExistMsg);
 
             try
             {
@@ -149,7 +149,7 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// <exception cref="SPException">If the message is not found</exception>
         public static string GetContentTypeID(HttpRequest request)
         {
-            return GetQueryValue(request, "ctId", Sysabex_SharePointColumnProtector.Exception_ContentTypeIDNotExistMsg);
+            return GetQueryValue(request, GlobalConstants.ContentTypeIdKey, Sysabex_SharePointColumnProtector.Exception_ContentTypeIDNotExistMsg);
         }
 
         /// <summary>

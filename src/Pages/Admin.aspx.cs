@@ -166,10 +166,10 @@ namespace Sysabex.SharePointColumnProtector.Pages
         {
             string source = UrlHelper.GetAbsoluteUrl(Web, this.Context, true);
             return UrlHelper.CreateQueryUrl(
-                UrlHelper.GetServerRelativeUrl(this.Web) + @"_layouts/Sysabex.SharePointColumnProtector/ContentType.aspx",
-                new KeyValuePair<string, string>("List", _listID.ToString()),
-                new KeyValuePair<string, string>("ctId", contentTypeId),
-                new KeyValuePair<string, string>("Source", source));
+                UrlHelper.GetServerRelativeUrl(this.Web) + GlobalConstants.ContentTypeAspxRelativeUrl,
+                new KeyValuePair<string, string>(GlobalConstants.QueryListKey, _listID.ToString()),
+                new KeyValuePair<string, string>(GlobalConstants.ContentTypeIdKey, contentTypeId),
+                new KeyValuePair<string, string>(GlobalConstants.SourceKey, source));
         }
 
         #endregion Methods 

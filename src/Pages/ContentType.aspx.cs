@@ -185,9 +185,9 @@ namespace Sysabex.SharePointColumnProtector.Pages
                 //Write the new permissions
                 ctm.Update(data, _contentTypeID);
                 //Return to referring page if need be
-                if (Request.QueryString["Source"] != null)
+                if (Request.QueryString[GlobalConstants.SourceKey] != null)
                 {
-                    SPUtility.Redirect(Request.QueryString["Source"], SPRedirectFlags.CheckUrl, this.Context);
+                    SPUtility.Redirect(Request.QueryString[GlobalConstants.SourceKey], SPRedirectFlags.CheckUrl, this.Context);
                 }
             }
         }

@@ -85,7 +85,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             {
                 // Visibility follows the display permission of the built-in Created field, so
                 // users who may not see Created do not see the created and modified info either.
-                SPField created = this.List.Fields[new Guid("8c06beca-0777-48f7-91c7-6da68bc07b69")];
+                SPField created = this.List.Fields[new Guid(GlobalConstants.CreatedFieldId)];
                 // When the manager is not enabled or holds no such content type, the child keeps its default visibility.
                 this._baseCMI.Visible = ctm.Display(created, currentUser);
             }

@@ -145,7 +145,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
         {
             this._linkAddAuthUsers = new HyperLink();
             this._linkAddAuthUsers.ID = "linkAddAuthUsers";
-            this._linkAddAuthUsers.ImageUrl = "~/_layouts/Sysabex.SharePointColumnProtector/img/scpmemberdl.gif";
+            this._linkAddAuthUsers.ImageUrl = GlobalConstants.MemberDownloadIconUrl;
             this._linkAddAuthUsers.Attributes.Add("onmouseover", "self.status='javascript:'; this.style.cursor='pointer'; return true;");
             this._linkAddAuthUsers.Attributes.Add("onmouseout", "self.status=''; this.style.cursor='default'; return true ;");
             this._linkAddAuthUsers.ToolTip = HttpContext.GetGlobalResourceObject("wss", "permsetup_addauthtitle").ToString();
@@ -169,7 +169,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             {
                 this._linkCopyPermissions = new ImageButton();
                 this._linkCopyPermissions.ID = "linkCopyPermissions";
-                this._linkCopyPermissions.ImageUrl = "~/_layouts/Sysabex.SharePointColumnProtector/img/scpCopyPermissions.gif";
+                this._linkCopyPermissions.ImageUrl = GlobalConstants.CopyPermissionsIconUrl;
                 this._linkCopyPermissions.Attributes.Add("onmouseover", "self.status='javascript:'; this.style.cursor='pointer'; return true;");
                 this._linkCopyPermissions.Attributes.Add("onmouseout", "self.status=''; this.style.cursor='default'; return true;");
                 this._linkCopyPermissions.ToolTip = Resources.Sysabex_SharePointColumnProtector.FMPeopleEditor_LinkCopyPermissionsToolTip;
@@ -195,7 +195,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             {
                 this._linkSetAll = new HyperLink();
                 this._linkSetAll.ID = "linkSetAll";
-                this._linkSetAll.ImageUrl = "~/_layouts/Sysabex.SharePointColumnProtector/img/scpCHECKALL.GIF";
+                this._linkSetAll.ImageUrl = GlobalConstants.CheckAllIconUrl;
                 this._linkSetAll.Attributes.Add("onmouseover", "self.status='javascript:'; this.style.cursor='pointer'; return true;");
                 this._linkSetAll.Attributes.Add("onmouseout", "self.status=''; this.style.cursor='default'; return true;");
                 this._linkSetAll.ToolTip = Resources.Sysabex_SharePointColumnProtector.FMPeopleEditor_LinkSetAllToolTip;
