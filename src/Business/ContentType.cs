@@ -84,15 +84,15 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// <summary>
         /// A content type starts unavailable (unprotected) until it is switched on.
         /// </summary>
-        public ContentType(string contenTypeId)
+        public ContentType(string contentTypeId)
             : this()
         {
-            this.Id = contenTypeId;
+            this.Id = contentTypeId;
             this.Available = false;
         }
 
-        public ContentType(SPList spList, string contenTypeId)
-            : this(contenTypeId)
+        public ContentType(SPList spList, string contentTypeId)
+            : this(contentTypeId)
         {
             SPContentType spContentType = spList.ContentTypes[new SPContentTypeId(this.Id)];
             List<Field> fields = new List<Field>();
@@ -108,8 +108,8 @@ namespace Sysabex.SharePointColumnProtector.Business
 
             // This field is fetched from the list by fixed ID and always appended last; the
             // indexer throws if the list lacks it.
-            SPField isReadonlyField = spList.Fields[new Guid(GlobalConstants.CreatedFieldId)];
-            Field f1 = new Field(isReadonlyField, spList);
+            SPField createdField = spList.Fields[new Guid(GlobalConstants.CreatedFieldId)];
+            Field f1 = new Field(createdField, spList);
             fields.Add(f1);
             this.Fields = fields.ToArray();
         }

@@ -26,11 +26,11 @@ namespace Sysabex.SharePointColumnProtector.Business
 		/// </summary>
 		public ContentTypeConfiguration(SPList spList)
 		{
-			List<ContentType> xls = new List<ContentType>();
+			List<ContentType> contentTypes = new List<ContentType>();
 			foreach (SPContentType spContentType in spList.ContentTypes) {
-				xls.Add(new ContentType(spContentType));
+				contentTypes.Add(new ContentType(spContentType));
 			}
-			ContentTypes = xls.ToArray();
+			ContentTypes = contentTypes.ToArray();
 		}
 	}
 }

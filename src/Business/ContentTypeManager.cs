@@ -948,20 +948,20 @@ namespace Sysabex.SharePointColumnProtector.Business
                 ContentType contentType = this.GetContentType(spContentType.Id.ToString());
                 if (contentType != null)
                 {
-                    List<Field> addedFiled = new List<Field>();
+                    List<Field> addedFields = new List<Field>();
                     foreach (SPField spField in spContentType.Fields)
                     {
                         Field field = Field.Get(contentType.Fields, spField.Id);
                         // Hidden and attachment fields and those already configured are skipped.
                         if (FieldDisabled(spField) || field != null)
                             continue;
-                        addedFiled.Add(new Field(spField, this.List));
+                        addedFields.Add(new Field(spField, this.List));
                         fixIsNeeded = true;
                     }
-                    if (addedFiled.Count > 0)
+                    if (addedFields.Count > 0)
                     {
                         List<Field> tmpFields = new List<Field>(contentType.Fields);
-                        tmpFields.AddRange(addedFiled);
+                        tmpFields.AddRange(addedFields);
                         contentType.Fields = tmpFields.ToArray();
                     }
                     continue;
@@ -972,9 +972,9 @@ namespace Sysabex.SharePointColumnProtector.Business
             }
             if (addingContentTypes.Count <= 0)
                 return fixIsNeeded;
-            List<ContentType> tmpContentTypes2 = new List<ContentType>(contentTypeConfiguration.ContentTypes);
-            tmpContentTypes2.AddRange(addingContentTypes);
-            contentTypeConfiguration.ContentTypes = tmpContentTypes2.ToArray();
+            List<ContentType> tmpContentTypes = new List<ContentType>(contentTypeConfiguration.ContentTypes);
+            tmpContentTypes.AddRange(addingContentTypes);
+            contentTypeConfiguration.ContentTypes = tmpContentTypes.ToArray();
             return fixIsNeeded;
         }
 

@@ -9,9 +9,9 @@ namespace Sysabex.SharePointColumnProtector.Business
     {
         #region Constants (2) 
 
-        private const string _scpEnabled = "SCPEnabledKey";
+        private const string _scpEnabledKey = "SCPEnabledKey";
 
-        private const string _scpEnabledValue = "false";
+        private const string _scpEnabledDefaultValue = "false";
 
         #endregion Constants 
         #region Methods (5) 
@@ -21,7 +21,7 @@ namespace Sysabex.SharePointColumnProtector.Business
         public static void SetSCPEnabled(SPWeb web, bool value)
         {
             SetPropertyBagValue(web,
-                    _scpEnabled,
+                    _scpEnabledKey,
                     value.ToString());
         }
 
@@ -29,7 +29,7 @@ namespace Sysabex.SharePointColumnProtector.Business
         {
             // Reading the value through GetSCPEnabled writes the default "false" when the key is
             // absent.
-            if (web.Properties[_scpEnabled] == null)
+            if (web.Properties[_scpEnabledKey] == null)
                 GetSCPEnabled(web);
         }
 
@@ -63,7 +63,7 @@ namespace Sysabex.SharePointColumnProtector.Business
 
         public static bool GetSCPEnabled(SPWeb web)
         {
-            string propertyBagValue = GetPropertyBagValue(web, _scpEnabled, _scpEnabledValue);
+            string propertyBagValue = GetPropertyBagValue(web, _scpEnabledKey, _scpEnabledDefaultValue);
             // Throws if the stored text is not a valid boolean.
             return bool.Parse(propertyBagValue);
         }

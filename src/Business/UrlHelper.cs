@@ -20,7 +20,7 @@ namespace Sysabex.SharePointColumnProtector.Business
         {
             // Keys and values are appended as given, without URL encoding; callers must pass
             // encoded values.
-            StringBuilder url_ = new StringBuilder(url);
+            StringBuilder urlBuilder = new StringBuilder(url);
             // A null parameter array returns the URL unchanged, as does an empty one, since no "?"
             // is added.
             if (queryParameters == null)
@@ -32,23 +32,23 @@ namespace Sysabex.SharePointColumnProtector.Business
             {
                 // Assumes the URL has no query yet; a URL that already holds "?" would get a
                 // second one.
-                url_.Append("?");
+                urlBuilder.Append("?");
             }
             int counter = 0;
             foreach (KeyValuePair<string, string> item in queryParameters)
             {
-                url_.Append(item.Key);
-                url_.Append("=");
-                url_.Append(item.Value);
+                urlBuilder.Append(item.Key);
+                urlBuilder.Append("=");
+                urlBuilder.Append(item.Value);
                 counter++;
                 // Separator only between pairs, so two pairs give "url?a=1&b=2" with no trailing
                 // "&".
                 if (counter < numberOfItemsInQuery)
                 {
-                    url_.Append("&");
+                    urlBuilder.Append("&");
                 }
             }
-            return url_.ToString();
+            return urlBuilder.ToString();
         }
 
         /// <summary>

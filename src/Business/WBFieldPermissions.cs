@@ -27,7 +27,7 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// <summary>
         /// SPPrincipals/Loginnames valid for the current user
         /// </summary>
-        private List<String> _prin;
+        private List<String> _principals;
         public readonly Boolean IsWorkBox;
 
         /// <summary>
@@ -52,18 +52,18 @@ namespace Sysabex.SharePointColumnProtector.Business
                         // Site and web are reopened inside the elevated delegate so the file is
                         // read with elevated rights; objects from SPContext keep the caller's
                         // rights.
-                        using (SPSite site1 = new SPSite(SPContext.Current.Site.ID))
+                        using (SPSite site = new SPSite(SPContext.Current.Site.ID))
                         {
-                            site1.AllowUnsafeUpdates = true;
-                            using (SPWeb _web = site1.AllWebs[SPContext.Current.Web.ID])
+                            site.AllowUnsafeUpdates = true;
+                            using (SPWeb web = site.AllWebs[SPContext.Current.Web.ID])
                             {
-                                _web.AllowUnsafeUpdates = true;
+                                web.AllowUnsafeUpdates = true;
                                 // A missing folder or file throws; the empty catch below leaves
                                 // xmlToParse empty so that workflow is skipped.
-                                xmlToParse = _GetFileStringFromSPFile(_web.Folders["WorkBoxWorkflows"].Files[workflow.InstanceId.ToString()]);
-                                _web.AllowUnsafeUpdates = false;
+                                xmlToParse = _GetFileStringFromSPFile(web.Folders["WorkBoxWorkflows"].Files[workflow.InstanceId.ToString()]);
+                                web.AllowUnsafeUpdates = false;
                             }
-                            site1.AllowUnsafeUpdates = false;
+                            site.AllowUnsafeUpdates = false;
                         }
                     });
                 }
@@ -94,11 +94,11 @@ namespace Sysabex.SharePointColumnProtector.Business
             {
                 // Principals are the current user's login name plus the names of the user's own
                 // groups; they are gathered only when at least one document loaded.
-                _prin = new List<string>();
-                _prin.Add(SPContext.Current.Web.CurrentUser.LoginName);
+                _principals = new List<string>();
+                _principals.Add(SPContext.Current.Web.CurrentUser.LoginName);
                 for (Int32 i = 0; i < SPContext.Current.Web.CurrentUser.Groups.Count; i++)
                 {
-                    _prin.Add(SPContext.Current.Web.CurrentUser.Groups[i].Name);
+                    _principals.Add(SPContext.Current.Web.CurrentUser.Groups[i].Name);
                 }
                 // IsWorkBox is true only if at least one state document parsed; otherwise every
                 // field check returns true.
@@ -123,7 +123,7 @@ namespace Sysabex.SharePointColumnProtector.Business
             bool result = true;
             for (Int32 i = 0; i < _docs.Count; i++)
             {
-                if (!this._IsItemAllowed(internalName, _docs[i]))
+                if (!this._IsDisplayAllowed(internalName, _docs[i]))
                 {
                     result = false;
                     break;
@@ -158,9 +158,9 @@ namespace Sysabex.SharePointColumnProtector.Business
         /// everyone; otherwise a principal must appear in Allow, and any principal in Disallow then
         /// denies.
         /// </summary>
-        private bool _IsItemAllowed(String listFieldInternalName, XmlDocument doc)
+        private bool _IsDisplayAllowed(String listFieldInternalName, XmlDocument doc)
         {
-            Boolean b = false;
+            Boolean allowed = false;
             // The internal name is inserted into the XPath unescaped, so a name containing an
             // apostrophe breaks the expression.
             XmlNode node = doc.SelectSingleNode("/State/ListFields/ListField[@Name='" + listFieldInternalName + "']");
@@ -172,28 +172,28 @@ namespace Sysabex.SharePointColumnProtector.Business
                 String disallow = node.SelectSingleNode("./DispForm/Disallow").InnerText;
                 if (allow == null || allow.Equals(String.Empty) || allow.Equals(""))
                 {
-                    b = true;
+                    allowed = true;
                 }
                 else
                 {
-                    for (Int32 i = 0; i < _prin.Count; i++)
+                    for (Int32 i = 0; i < _principals.Count; i++)
                     {
                         // Exact match against the ';'-separated names, so principal "Team" does
                         // not match an Allow text of "Team A;Team B".
-                        if (Array.IndexOf(allow.Split(';'), _prin[i]) > -1)
+                        if (Array.IndexOf(allow.Split(';'), _principals[i]) > -1)
                         {
-                            b = true;
+                            allowed = true;
                             break;
                         }
                     }
                 }
-                if (b && disallow != null && !disallow.Equals(String.Empty) && !disallow.Equals(""))
+                if (allowed && disallow != null && !disallow.Equals(String.Empty) && !disallow.Equals(""))
                 {
-                    for (Int32 i = 0; i < _prin.Count; i++)
+                    for (Int32 i = 0; i < _principals.Count; i++)
                     {
-                        if (Array.IndexOf(disallow.Split(';'), _prin[i]) > -1)
+                        if (Array.IndexOf(disallow.Split(';'), _principals[i]) > -1)
                         {
-                            b = false;
+                            allowed = false;
                             break;
                         }
                     }
@@ -202,18 +202,18 @@ namespace Sysabex.SharePointColumnProtector.Business
             else
             {
                 //FieldWithout permissions: Allow by default
-                b = true;
+                allowed = true;
             }
-            return b;
+            return allowed;
         }
 
         /// <summary>
-        /// Mirrors _IsItemAllowed using the EditForm section; the Allow, Disallow and name
+        /// Mirrors _IsDisplayAllowed using the EditForm section; the Allow, Disallow and name
         /// matching rules are identical.
         /// </summary>
         private bool _IsEditAllowed(String listFieldInternalName, XmlDocument doc)
         {
-            Boolean b = false;
+            Boolean allowed = false;
             XmlNode node = doc.SelectSingleNode("/State/ListFields/ListField[@Name='" + listFieldInternalName + "']");
             if (node != null)
             {
@@ -221,26 +221,26 @@ namespace Sysabex.SharePointColumnProtector.Business
                 String disallow = node.SelectSingleNode("./EditForm/Disallow").InnerText;
                 if (allow == null || allow.Equals(String.Empty) || allow.Equals(""))
                 {
-                    b = true;
+                    allowed = true;
                 }
                 else
                 {
-                    for (Int32 i = 0; i < _prin.Count; i++)
+                    for (Int32 i = 0; i < _principals.Count; i++)
                     {
-                        if (Array.IndexOf(allow.Split(';'), _prin[i]) > -1)
+                        if (Array.IndexOf(allow.Split(';'), _principals[i]) > -1)
                         {
-                            b = true;
+                            allowed = true;
                             break;
                         }
                     }
                 }
-                if (b && disallow != null && !disallow.Equals(String.Empty) && !disallow.Equals(""))
+                if (allowed && disallow != null && !disallow.Equals(String.Empty) && !disallow.Equals(""))
                 {
-                    for (Int32 i = 0; i < _prin.Count; i++)
+                    for (Int32 i = 0; i < _principals.Count; i++)
                     {
-                        if (Array.IndexOf(disallow.Split(';'), _prin[i]) > -1)
+                        if (Array.IndexOf(disallow.Split(';'), _principals[i]) > -1)
                         {
-                            b = false;
+                            allowed = false;
                             break;
                         }
                     }
@@ -249,9 +249,9 @@ namespace Sysabex.SharePointColumnProtector.Business
             else
             {
                 //FieldWithout permissions: Allow by default
-                b = true;
+                allowed = true;
             }
-            return b;
+            return allowed;
         }
 
         /// <summary>

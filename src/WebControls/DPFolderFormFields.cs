@@ -19,15 +19,15 @@ namespace Sysabex.SharePointColumnProtector.WebControls
     /// </summary>
     public class DPFolderFormFields : FormComponent
     {
-        private FolderFormFields ff;
+        private FolderFormFields folderFormFields;
 
         protected override void CreateChildControls()
         {
             base.CreateChildControls();
 
-            ff = new FolderFormFields();
+            folderFormFields = new FolderFormFields();
 
-            Controls.Add(ff);
+            Controls.Add(folderFormFields);
         }
 
         /// <summary>
@@ -36,8 +36,8 @@ namespace Sysabex.SharePointColumnProtector.WebControls
         /// </summary>
         public bool Visible
         {
-            get { return ff.Visible; }
-            set { ff.Visible = value; }
+            get { return folderFormFields.Visible; }
+            set { folderFormFields.Visible = value; }
         }
 
         private SPUser user;
@@ -96,14 +96,14 @@ namespace Sysabex.SharePointColumnProtector.WebControls
 
 
             // Rules are looked up for the folder content type, 0x0120.
-            var cTM = new ContentTypeManager(Web, ListId, "0x0120");
+            var ctm = new ContentTypeManager(Web, ListId, "0x0120");
 
             // When protection is off, the trial has expired or no rules exist, the editor keeps
             // the visibility it already had.
-            if (!cTM.Enabled || Trial.Expired() || !cTM.ContentTypeAvailable) return;
+            if (!ctm.Enabled || Trial.Expired() || !ctm.ContentTypeAvailable) return;
 
 
-            if (SPContext.Current.FormContext.FormMode == SPControlMode.Display && cTM.Display(fileLeafRefFld, User))
+            if (SPContext.Current.FormContext.FormMode == SPControlMode.Display && ctm.Display(fileLeafRefFld, User))
             {
                 this.Visible = true;
                 return;
@@ -112,7 +112,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
 
             // Edit access decides visibility in Edit mode, and also in Display mode when display
             // access was denied.
-            this.Visible = cTM.Edit(fileLeafRefFld, User);
+            this.Visible = ctm.Edit(fileLeafRefFld, User);
 
         }
 

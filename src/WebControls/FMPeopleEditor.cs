@@ -89,7 +89,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             PlaceHolder plc = new PlaceHolder();
             this.CreateSetAllHeader(plc);
             this.CreateCopyPermissionsHeader(plc);
-            this.CreateAddAutheuntificatedUsersHeader(plc);
+            this.CreateAddAuthenticatedUsersHeader(plc);
             cellCheck.Controls.AddAt(0, plc);
 
             // Registered once per page under one key, so several editors on a page share a single
@@ -141,7 +141,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
 
         // Private Methods (4) 
 
-        private void CreateAddAutheuntificatedUsersHeader(Control placeHolderControl)
+        private void CreateAddAuthenticatedUsersHeader(Control placeHolderControl)
         {
             this._linkAddAuthUsers = new HyperLink();
             this._linkAddAuthUsers.ID = "linkAddAuthUsers";

@@ -29,7 +29,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
         {
             // Content type id whose rules drive this form: a valid ContentTypeID query value
             // in new mode, else the item's own type, else the list's first type.
-            string contetTypeID = null;
+            string contentTypeID = null;
             //code for supporting Content Type ID querystring; it must name a content type of this list
             string requestedContentTypeID = Page.Request.QueryString["ContentTypeID"];
             // Only a new item takes the query value; a viewed or edited item is always judged by
@@ -39,21 +39,21 @@ namespace Sysabex.SharePointColumnProtector.WebControls
                 SPContentType requestedContentType = GetListContentType(requestedContentTypeID);
                 if (requestedContentType != null)
                 {
-                    contetTypeID = requestedContentType.Id.ToString();
+                    contentTypeID = requestedContentType.Id.ToString();
                 }
             }
-            if (contetTypeID == null)
+            if (contentTypeID == null)
             {
                 if (this.ListItem.ContentType == null)
                 {
                     // A new item has no content type yet, so the list's first (default) content
                     // type is used.
                     SPContentTypeId tempId = this.List.ContentTypes[0].Id;
-                    contetTypeID = tempId.ToString();
+                    contentTypeID = tempId.ToString();
                 }
                 else
                 {
-                    contetTypeID = this.ListItem.ContentType.Id.ToString();
+                    contentTypeID = this.ListItem.ContentType.Id.ToString();
                 }
             }
             user = SPContext.Current.Web.CurrentUser;
@@ -62,7 +62,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             enabled = FeatureHelper.ScpFeatureActivated(SPContext.Current);
             if (enabled)
             {
-                manager = new ContentTypeManager(Web, this.ListId, contetTypeID);
+                manager = new ContentTypeManager(Web, this.ListId, contentTypeID);
                 if (manager.Enabled)
                 {
                     // Despite its name, showTrialMessage ends up true when the licence is invalid,
