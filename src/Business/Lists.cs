@@ -33,7 +33,7 @@ namespace Sysabex.SharePointColumnProtector.Business
 
             SPWeb web = SPContext.Current.Web;
             ContentTypeManager conf = new ContentTypeManager(SPContext.Current.Web, listName);
-            if (!conf.Enabled || Sysabex.SharePointColumnProtector.Business.Trial.Expired()) {
+            if (!conf.Enabled || Trial.Expired()) {
                 return soapResults;
             }
 

@@ -66,8 +66,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             {
                 if (this.ListItem.ContentType == null)
                 {
-                    SPContentTypeId listContentType = this.List.ContentTypes[0].Id;
-                    contentTypeId = listContentType.ToString();
+                    contentTypeId = this.List.ContentTypes[0].Id.ToString();
                 }
                 else
                 {

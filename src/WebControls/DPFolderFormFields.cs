@@ -5,11 +5,6 @@ using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
 using System.Web.UI;
 using Sysabex.SharePointColumnProtector.Business;
-using SPContentType = Microsoft.SharePoint.SPContentType;
-using SPContentTypeId = Microsoft.SharePoint.SPContentTypeId;
-using SPControlMode = Microsoft.SharePoint.WebControls.SPControlMode;
-using SPField = Microsoft.SharePoint.SPField;
-using SPContext = Microsoft.SharePoint.SPContext;
 
 namespace Sysabex.SharePointColumnProtector.WebControls
 {
@@ -50,7 +45,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             {
                 if (user == null)
                 {
-                    user = Microsoft.SharePoint.SPContext.Current.Web.CurrentUser;
+                    user = SPContext.Current.Web.CurrentUser;
                 }
 
                 return user;

@@ -82,7 +82,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
             // The base call must run first so that TableLayout and its "checkNames" cell exist.
             base.CreateChildControls();
 
-            System.Web.UI.WebControls.TableCell cellCheck = this.TableLayout.FindControl("checkNames").Parent as TableCell;
+            TableCell cellCheck = this.TableLayout.FindControl("checkNames").Parent as TableCell;
 
             // The header links are added at index 0, so they appear before the base check-names
             // content in the same cell.

@@ -48,8 +48,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
                 {
                     // A new item has no content type yet, so the list's first (default) content
                     // type is used.
-                    SPContentTypeId tempId = this.List.ContentTypes[0].Id;
-                    contentTypeID = tempId.ToString();
+                    contentTypeID = this.List.ContentTypes[0].Id.ToString();
                 }
                 else
                 {

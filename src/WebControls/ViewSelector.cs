@@ -61,7 +61,7 @@ namespace Sysabex.SharePointColumnProtector.WebControls
                 }
             }
 
-            if(ctm.ViewDisallowed(this.View, Microsoft.SharePoint.SPContext.Current.Web.CurrentUser, _showInGrid))
+            if(ctm.ViewDisallowed(this.View, SPContext.Current.Web.CurrentUser, _showInGrid))
 
             {
                 // Assumes the list web part is exactly eight parents up; if lvwp is null, the next

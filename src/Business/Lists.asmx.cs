@@ -1,3 +1,0 @@
-namespace Sysabex.SharePointColumnProtector.Business
-{
-}
